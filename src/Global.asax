@@ -1,0 +1,1 @@
+<%@ Application Inherits="asp.net.MvcApplication" Language="C#" %>
