@@ -58,20 +58,18 @@ namespace asp.net.Models
 
             dynamic jsonObj = JObject.Parse(result_pull);
 
-            // Reads the second entry of the list (index 1), so at least two orders must come back;
-            // with fewer the dynamic index access throws.
             string result =
                     "Create time (创建时间): " +
-                    jsonObj.data[1].create_time +
+                    jsonObj.data[0].create_time +
                     "<br>Partner (合作人): " +
-                    jsonObj.data[1].partner_name +
+                    jsonObj.data[0].partner_name +
                     "<br>Channel (频道): " +
-                    jsonObj.data[1].channel +
+                    jsonObj.data[0].channel +
                     "<br>Total Fee (总共的费用): " +
-                    jsonObj.data[1].total_fee +
-                    jsonObj.data[1].currency +
+                    jsonObj.data[0].total_fee +
+                    jsonObj.data[0].currency +
                     "<br>Order Id (订单号): " +
-                    jsonObj.data[1].order_id;
+                    jsonObj.data[0].order_id;
 
 
             return result;
@@ -198,11 +196,9 @@ namespace asp.net.Models
             string nonceStr = SignUtil.GenerateRandomStr(30);
             string sign = SignUtil.GetSign(timeStr, nonceStr);
 
-            // Unlike the Alipay link, no "?" or "&" is inserted before "redirect=", so pay_url
-            // itself must end with the separator for the query to parse.
             string link =  jsonObj.pay_url +
                         //global redirect url, success or failure
-                        "redirect=https%3A%2F%2Fwww.your_domain.com%2Fsuccess.php%3Forder_id%3D" +
+                        "?redirect=https%3A%2F%2Fwww.your_domain.com%2Fsuccess.php%3Forder_id%3D" +
                         //order number
                         jsonObj.order_id +
                         //time
@@ -229,8 +225,8 @@ namespace asp.net.Models
             string result =
                 "Order Description (订单简介): " +
                 jsonObj.order_description + "<br>Total Fee (总费用): " +
-                jsonObj.transaction_count + jsonObj.currency + "<br>Channel (频道): " +
-                jsonObj.result_code + "<br>State (状态): " +
+                jsonObj.total_fee + jsonObj.currency + "<br>Channel (频道): " +
+                jsonObj.channel + "<br>State (状态): " +
                 jsonObj.return_code;
 
             return result;
