@@ -9,6 +9,7 @@ using QRCoder;
 
 var app = WebApplication.Create(args);
 var orders = new List<JObject>();
+int orderCount = 0;
 
 app.UseRouting();
 app.Use(async (context, next) =>
@@ -53,13 +54,9 @@ app.MapPut("/partners/{partner}/{kind}_orders/{id}", async (HttpContext context,
         ["channel"] = channel,
         ["total_fee"] = body["price"],
         ["currency"] = body["currency"],
-        ["create_time"] = DateTime.UtcNow.ToString("yyyy-MM-dd HH:mm:ss")
+        ["create_time"] = DateTime.UtcNow.ToString("yyyy-MM-dd HH:mm:ss"),
+        ["order_id"] = DateTime.UtcNow.ToString("yyyyMMdd") + Interlocked.Increment(ref orderCount).ToString("D6")
     };
-    lock (orders)
-    {
-        order["order_id"] = DateTime.UtcNow.ToString("yyyyMMdd") + (orders.Count + 1).ToString("D6");
-        orders.Add(order);
-    }
     string payUrl = $"{context.Request.Scheme}://{context.Request.Host}/partners/{partner}/pay/{order["order_id"]}";
     if (kind == "qrcode")
     {
@@ -68,6 +65,7 @@ app.MapPut("/partners/{partner}/{kind}_orders/{id}", async (HttpContext context,
     }
     else if (kind != "micropay")
         order["pay_url"] = payUrl;
+    lock (orders) orders.Add(order);
     return Results.Content(order.ToString(), "application/json");
 });
 
