@@ -26,8 +26,11 @@ public class PageTests
     public void ExchangeRateShowsTheGatewayRate() => Assert.Contains("WeChat rate: 7.1", Get("Home/ExchangeRate"));
 
     [Fact]
-    public void QueryOrderStatusPlacesAWechatOrder() =>
-        Assert.Contains("State (状态): PAYING<br>Channel (频道): Wechat<br>Fee (费用): 1USD", Get("Home/QueryOrderStatus"));
+    public void QueryOrderStatusShowsTheNewestOrder()
+    {
+        Get("Home/AlipayH5PaymentPage");
+        Assert.Contains("test<br>State (状态): CREATE_SUCCESS<br>Channel (频道): Alipay<br>Fee (费用): 1USD", Get("Home/QueryOrderStatus"));
+    }
 
     [Fact]
     public void CreateQRCodePaymentShowsAQRCode() => Assert.Contains("<img src=\"data:image/png;base64,", Get("Home/CreateQRCodePayment"));
@@ -55,7 +58,7 @@ public class PageTests
     public void QueryDailyTransactionsCountsTodaysOrders()
     {
         int before = OrdersToday();
-        Get("Home/QueryOrderStatus");
+        Get("Home/CreateQRCodePayment");
         Assert.True(OrdersToday() > before);
     }
 

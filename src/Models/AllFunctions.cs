@@ -24,21 +24,11 @@ namespace asp.net.Models
 
         public static string QueryOrderStatus()
         {
-            // The order id is the partner code, a dash and ten random characters upper-cased,
-            // giving a fresh id on every call.
-            string random_order = "PARTNER_CODE" + "-" + SignUtil.GenerateRandomStr(10).ToUpper();
+            // The status is queried for the partner's newest order, the first of its order list.
+            dynamic orders = JObject.Parse(HttpUtil.Get(SysConfig.CheckOrdersAPI("PARTNER_CODE")));
+            string order_id = orders.data[0].order_id;
 
-            // The order body uses single-quoted JSON text, which JObject-based parsing accepts but
-            // strict JSON parsers reject.
-            string order_data =
-                "{'description':'DEVELOPER TEST'," +
-                "'price':1,'currency':'USD'," +
-                "'auth_code':'135912572710049306'," +
-                "'device_id':'DEVELOPER01'}";
-
-            // This sends a fixed auth code, so each call places a new micropay order against the
-            // same scanned code rather than looking up an existing order.
-            string result_pull = HttpUtil.Put(order_data, SysConfig.RetailMicroPayApo("PARTNER_CODE", random_order));
+            string result_pull = HttpUtil.Get(SysConfig.QueryOrderStatusAPI("PARTNER_CODE", order_id));
 
             dynamic jsonObj = JObject.Parse(result_pull);
 
@@ -103,12 +93,18 @@ namespace asp.net.Models
             request.ContentType = "application/json;charset=utf-8";
             var httpResponse = (HttpWebResponse)request.GetResponse();
             // The null check turns a missing response stream into an exception here instead of a
-            // failure later inside StreamReader; the reader and response are closed by hand, so an
-            // exception from ReadToEnd leaves both open.
+            // failure later inside StreamReader.
             StreamReader readStream = new StreamReader(httpResponse.GetResponseStream() ?? throw new NoNullAllowedException(), Encoding.UTF8);
-            string result_pull = readStream.ReadToEnd();
-            readStream.Close();
-            httpResponse.Close();
+            string result_pull;
+            try
+            {
+                result_pull = readStream.ReadToEnd();
+            }
+            finally
+            {
+                readStream.Close();
+                httpResponse.Close();
+            }
             dynamic jsonObj = JObject.Parse(result_pull);
 
             string result =
@@ -227,7 +223,7 @@ namespace asp.net.Models
                 jsonObj.order_description + "<br>Total Fee (总费用): " +
                 jsonObj.total_fee + jsonObj.currency + "<br>Channel (频道): " +
                 jsonObj.channel + "<br>State (状态): " +
-                jsonObj.return_code;
+                jsonObj.result_code;
 
             return result;
         }

@@ -29,16 +29,28 @@ namespace asp.net.Models
             request.MaximumAutomaticRedirections = 1;
             request.AllowAutoRedirect = true;
             Stream stream = request.GetRequestStream();
-            stream.Write(bodyBuffer, 0, bodyBuffer.Length);
-            stream.Close(); 
+            try
+            {
+                stream.Write(bodyBuffer, 0, bodyBuffer.Length);
+            }
+            finally
+            {
+                stream.Close();
+            }
             // A non-success status makes GetResponse throw WebException, so only bodies of
             // successful replies are returned.
             HttpWebResponse response = (HttpWebResponse)request.GetResponse();
             StreamReader reader = new StreamReader(response.GetResponseStream() ?? throw new NoNullAllowedException(), Encoding.UTF8);
-            string responseStr = reader.ReadToEnd();
-            reader.Close();
-            response.Close();
-            return responseStr;
+            try
+            {
+                string responseStr = reader.ReadToEnd();
+                return responseStr;
+            }
+            finally
+            {
+                reader.Close();
+                response.Close();
+            }
         }
 
         public static String Get(string uri)
@@ -49,10 +61,16 @@ namespace asp.net.Models
             request.ContentType = "application/json;charset=utf-8";
             HttpWebResponse response = (HttpWebResponse)request.GetResponse();
             StreamReader reader = new StreamReader(response.GetResponseStream() ?? throw new NoNullAllowedException(), Encoding.UTF8);
-            String responseStr = reader.ReadToEnd();
-            reader.Close();
-            response.Close();
-            return responseStr;
+            try
+            {
+                String responseStr = reader.ReadToEnd();
+                return responseStr;
+            }
+            finally
+            {
+                reader.Close();
+                response.Close();
+            }
         }
     }
 }

@@ -23,6 +23,11 @@ namespace asp.net.Models
             return PartnerApi(partner, "/orders");
         }
 
+        public static string QueryOrderStatusAPI(string partner, string orderId)
+        {
+            return PartnerApi(partner, "/orders/" + orderId);
+        }
+
         public static string QueryDailyTransactionsAPI(string partner)
         {
             return PartnerApi(partner, "/transactions");

@@ -30,6 +30,8 @@ List<JObject> PartnerOrders(string partner)
     lock (orders) return orders.Where(o => (string)o["partner"] == partner).Reverse().ToList();
 }
 
+JObject FindOrder(string partner, string id) => PartnerOrders(partner).FirstOrDefault(o => (string)o["order_id"] == id);
+
 app.MapGet("/partners/{partner}/exchange_rate", () => Results.Json(new { wechat_rate = app.Configuration.GetValue<decimal>("WechatRate") }));
 
 app.MapPut("/partners/{partner}/{kind}_orders/{id}", async (HttpContext context, string partner, string kind, string id) =>
@@ -71,7 +73,7 @@ app.MapPut("/partners/{partner}/{kind}_orders/{id}", async (HttpContext context,
 
 app.MapGet("/partners/{partner}/pay/{id}", (string partner, string id, string redirect) =>
 {
-    var order = PartnerOrders(partner).FirstOrDefault(o => (string)o["order_id"] == id);
+    var order = FindOrder(partner, id);
     if (order == null)
         return Results.NotFound();
     string E(object value) => WebUtility.HtmlEncode(value?.ToString());
@@ -93,6 +95,9 @@ app.MapGet("/partners/{partner}/orders", (string partner) => Results.Content(new
         ["status"] = o["result_code"]
     }))
 }.ToString(), "application/json"));
+
+app.MapGet("/partners/{partner}/orders/{id}", (string partner, string id) =>
+    FindOrder(partner, id) is JObject order ? Results.Content(order.ToString(), "application/json") : Results.NotFound());
 
 app.MapGet("/partners/{partner}/transactions", (string partner, string date) =>
 {
