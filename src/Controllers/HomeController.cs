@@ -76,7 +76,7 @@ namespace asp.net.Controllers
         /// </summary>
         public ActionResult RetailMicropay(string test)
         {
-            AuthCode authCode = new AuthCode(); ;
+            AuthCode authCode = new AuthCode();
             authCode.Code = test;
             return View(authCode);
         }
